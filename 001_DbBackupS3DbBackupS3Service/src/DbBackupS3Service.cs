@@ -1,0 +1,171 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.ServiceProcess;
+using System.Threading;
+using DbBackupS3.BackupJob;
+using ValdeFen.Data;
+using log4net;
+using System.Collections;
+
+namespace DbBackupS3.DbBackupS3Service
+{
+    public partial class DbBackupS3Service : ServiceBase
+    {
+        private Thread _th;
+        private int[] _dayOfWeekList;
+
+        private int _hour = -1;
+        private int _minute = -1;
+        private DateTime? _lastBackup = null;
+
+        public DbBackupS3Service()
+        {
+            InitializeComponent();
+
+            if (!EventLog.SourceExists(this.ServiceName))
+            {
+                // An empty log name registers the source in the Application log.
+                EventLog.CreateEventSource(this.ServiceName, "");
+            }
+            this.eventLog1.Source = this.ServiceName;
+            this.eventLog1.Log = "";
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            if (GetXmlConfig())
+            {
+                _th = new Thread(MoniterThread);
+                _th.Start();
+            }
+        }
+
+        protected override void OnStop()
+        {
+            if (_th != null)
+            {
+                if (_th.IsAlive)
+                {
+                    _th.Abort();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Polls every 30 seconds, so each scheduled minute is checked twice; the loop has no exit
+        /// and ends only when OnStop aborts the thread.
+        /// </summary>
+        private void MoniterThread()
+        {
+            TimeSpan interval = new TimeSpan(0, 0, 30);
+
+            while (true)
+            {
+                bool flg = false;
+                bool sameMinute = false;
+
+                DateTime now = DateTime.Now;
+
+                // _lastBackup holds the previous check time, not the last backup. Example:
+                // schedule 02:00, checks at 02:00:10 and 02:00:40; the second sees 02:00 again and
+                // is skipped.
+                if (_lastBackup.HasValue)
+                {
+                    if (_lastBackup.Value.Year == now.Year &&
+                        _lastBackup.Value.Month == now.Month &&
+                        _lastBackup.Value.Day == now.Day &&
+                        _lastBackup.Value.Hour == now.Hour &&
+                        _lastBackup.Value.Minute == now.Minute)
+                    { sameMinute = true; }
+                }
+
+                if (!sameMinute)
+                {
+                    foreach (int dayofweek in _dayOfWeekList)
+                    {
+                        // DayOfWeek counts Sunday as 0 through Saturday as 6, matching the numbers
+                        // GetXmlConfig stores.
+                        if ((int)now.DayOfWeek == dayofweek && now.Hour == _hour && now.Minute == _minute)
+                        {
+                            flg = true;
+                            break;
+                        }
+                    }
+                }
+
+                if (flg)
+                {
+                    try
+                    {
+                        ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
+                        BackupJob.DumpExport job = new BackupJob.DumpExport(AppDomain.CurrentDomain.BaseDirectory + @"\DbBackupS3.xml", AppDomain.CurrentDomain.BaseDirectory + @"\WorkBackup", log);
+
+                        // A false result is thrown so that the catch writes the failure entry.
+                        if (job.Execute())
+                        {
+                            eventLog1.WriteEntry("バックアップは成功しました", EventLogEntryType.Information);
+                        }
+                        else { throw new Exception( ); }
+
+                    }
+                    catch
+                    {
+                        eventLog1.WriteEntry("バックアップは失敗しました", EventLogEntryType.Error);
+                    }
+                }
+
+                _lastBackup = now;
+
+                Thread.Sleep(interval);
+            }
+        }
+
+        /// <summary>
+        /// Returns true only when the first row was read; on an empty table or any exception
+        /// OnStart starts no thread and the service never backs up.
+        /// </summary>
+        private bool GetXmlConfig()
+        {
+            try
+            {
+                XmlConfig xml = new XmlConfig();
+                xml.GetXml(AppDomain.CurrentDomain.BaseDirectory + @"\DbBackupS3.xml");
+
+                DataTable dt = xml.XmlMain;
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    ArrayList al = new ArrayList();
+
+                    // A day is enabled only when its flag parses to exactly 1; with none enabled,
+                    // no backup runs.
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Sunday"]) == 1) { al.Add(0); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Monday"]) == 1) { al.Add(1); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Tuesday"]) == 1) { al.Add(2); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Wednesday"]) == 1) { al.Add(3); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Thursday"]) == 1) { al.Add(4); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Friday"]) == 1) { al.Add(5); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Saturday"]) == 1) { al.Add(6); }
+
+                    _dayOfWeekList = (int[])al.ToArray(typeof(int));
+                    _hour = NumberUtils.ParseInt(dt.Rows[0]["Hour"]);
+                    _minute = NumberUtils.ParseInt(dt.Rows[0]["Minute"]);
+
+                    return true;
+                }
+                else
+                {
+                    _dayOfWeekList = null;
+                    _hour = -1;
+                    _minute = -1;
+                }
+            }
+            catch
+            {
+            }
+
+            return false;
+        }
+    }
+}

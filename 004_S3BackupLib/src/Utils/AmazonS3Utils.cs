@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using Amazon.S3;
+using Amazon.S3.Model;
+using System.IO;
+using ValdeFen.Data;
+
+namespace S3BackupLib.Utils
+{
+    /// <summary>
+    /// Thin wrapper over the S3 client; exceptions from the client pass through to the callers.
+    /// </summary>
+    internal class AmazonS3Utils
+    {
+        //========================================================================================
+        //メンバ変数定義
+        //========================================================================================
+        /// <summary>AmazonS3.</summary>
+        private AmazonS3 _as3;
+
+        //========================================================================================
+        //メソッド定義
+        //========================================================================================
+        internal AmazonS3Utils(AmazonS3 amazonS3)
+        {
+            this._as3 = amazonS3;
+        }
+
+        /// <summary>
+        /// バケット作成処理
+        /// </summary>
+        /// <param name="bucket">バケット名</param>
+        internal void CreateBucket(string bucket)
+        {
+            // PutBucketRequestのインスタンスを作る
+            PutBucketRequest pbRequest = new PutBucketRequest();
+            // BucketNameをセットする
+            pbRequest.WithBucketName(bucket);
+            // PutBucketメソッドを実行する
+            using (this._as3.PutBucket(pbRequest)) { };
+        }
+
+        /// <summary>
+        /// Downloads one object to a local file, creating or overwriting the file.
+        /// </summary>
+        internal void GetObject(string bucket, string key, string fileName)
+        {
+            // GetObjectRequestのインスタンスを作る
+            GetObjectRequest goRequest = new GetObjectRequest();
+            // BucketName、Key をセットする
+            goRequest.WithBucketName(bucket)
+              .WithKey(key);
+            // ダウンロードするストリームを作る
+            FileStream fs = new FileStream(fileName, FileMode.Create);
+
+            try
+            {
+                // Download処理
+                using (GetObjectResponse response = _as3.GetObject(goRequest))
+                {
+                    // The whole object is buffered in memory, so its size must fit in a single
+                    // array and below Int32 range for the cast.
+                    long responseLength = response.ContentLength;
+                    Int32 currLength = 0;
+                    Byte[] buffer = new Byte[responseLength];
+
+                    while (responseLength > 0)
+                    {
+                        // Reads may return fewer bytes than asked, so the loop continues until the
+                        // expected length is consumed or the stream ends.
+                        Int32 readSize = response.ResponseStream.Read(buffer, currLength, (Int32)responseLength);
+                        fs.Write(buffer, currLength, readSize);
+                        // A zero-byte read means the stream ended early; the file keeps only what
+                        // arrived.
+                        if (readSize == 0)
+                        {
+                            break;
+                        }
+                        else
+                        {
+                            currLength += readSize;
+                            responseLength -= readSize;
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                // ストリームのクローズ
+                try
+                {
+                    // The file is closed even when the download fails, so a partial file can
+                    // remain on disk.
+                    fs.Close();
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// オブジェクト作成処理
+        /// </summary>
+        /// <param name="bucket">バケット名</param>
+        /// <param name="key">キー名</param>
+        /// <param name="fileName">ファイル名</param>
+        internal void CreateObject(string bucket, string key, string fileName)
+        {
+            //============================================================================
+            // PutObjectRequestのインスタンスを作る
+            // BucketName、Key をセットする
+            //============================================================================
+            PutObjectRequest request = new PutObjectRequest();
+            // The body is read from the local file path by the SDK.
+            request.WithBucketName(bucket)
+                .WithKey(key)
+                .WithFilePath(fileName);
+
+            //============================================================================
+            // Upload
+            //============================================================================
+            using (this._as3.PutObject(request)) { };
+        }
+
+
+        /// <summary>
+        /// オブジェクト削除処理
+        /// </summary>
+        /// <param name="bucket">バケット名</param>
+        /// <param name="key">キー</param>
+        internal void DeleteObject(string bucket, string key)
+        {
+            //============================================================================
+            //DeleteObjectRequestのインスタンスを作る
+            //============================================================================
+            DeleteObjectRequest request = new DeleteObjectRequest();
+            request.WithBucketName(bucket)
+                .WithKey(key);
+
+            //============================================================================
+            //ファイルの削除
+            //============================================================================
+            using (this._as3.DeleteObject(request)) { };
+        }
+
+        /// <summary>
+        /// オブジェクト一覧取得処理
+        /// </summary>
+        /// <param name="bucket">バケット名</param>
+        /// <returns>オブジェクト一覧</returns>
+        internal List<S3Object> ListObject(string bucket)
+        {
+            // ListObjectsRequestのインスタンスを作る
+            ListObjectsRequest loRequest = new ListObjectsRequest();
+            // BucketNameを指定する
+            loRequest.BucketName = bucket;
+
+            using (ListObjectsResponse loResponse = this._as3.ListObjects(loRequest))
+            {
+                // Only one ListObjects call is made, so only the first page of results returned by
+                // S3 is seen.
+                return loResponse.S3Objects;
+            }
+        }
+    }
+}
