@@ -16,12 +16,12 @@ namespace S3BackupLib.Utils
         //メンバ変数定義
         //========================================================================================
         /// <summary>AmazonS3.</summary>
-        private AmazonS3 _as3;
+        private IAmazonS3 _as3;
 
         //========================================================================================
         //メソッド定義
         //========================================================================================
-        internal AmazonS3Utils(AmazonS3 amazonS3)
+        internal AmazonS3Utils(IAmazonS3 amazonS3)
         {
             this._as3 = amazonS3;
         }
@@ -35,9 +35,9 @@ namespace S3BackupLib.Utils
             // PutBucketRequestのインスタンスを作る
             PutBucketRequest pbRequest = new PutBucketRequest();
             // BucketNameをセットする
-            pbRequest.WithBucketName(bucket);
+            pbRequest.BucketName = bucket;
             // PutBucketメソッドを実行する
-            using (this._as3.PutBucket(pbRequest)) { };
+            this._as3.PutBucket(pbRequest);
         }
 
         /// <summary>
@@ -48,8 +48,8 @@ namespace S3BackupLib.Utils
             // GetObjectRequestのインスタンスを作る
             GetObjectRequest goRequest = new GetObjectRequest();
             // BucketName、Key をセットする
-            goRequest.WithBucketName(bucket)
-              .WithKey(key);
+            goRequest.BucketName = bucket;
+            goRequest.Key = key;
             // ダウンロードするストリームを作る
             FileStream fs = new FileStream(fileName, FileMode.Create);
 
@@ -117,14 +117,16 @@ namespace S3BackupLib.Utils
             //============================================================================
             PutObjectRequest request = new PutObjectRequest();
             // The body is read from the local file path by the SDK.
-            request.WithBucketName(bucket)
-                .WithKey(key)
-                .WithFilePath(fileName);
+            request.BucketName = bucket;
+            request.Key = key;
+            request.FilePath = fileName;
+            // The local S3 replacement cannot read aws-chunked bodies; the body is sent plainly signed.
+            request.UseChunkEncoding = false;
 
             //============================================================================
             // Upload
             //============================================================================
-            using (this._as3.PutObject(request)) { };
+            this._as3.PutObject(request);
         }
 
 
@@ -139,13 +141,13 @@ namespace S3BackupLib.Utils
             //DeleteObjectRequestのインスタンスを作る
             //============================================================================
             DeleteObjectRequest request = new DeleteObjectRequest();
-            request.WithBucketName(bucket)
-                .WithKey(key);
+            request.BucketName = bucket;
+            request.Key = key;
 
             //============================================================================
             //ファイルの削除
             //============================================================================
-            using (this._as3.DeleteObject(request)) { };
+            this._as3.DeleteObject(request);
         }
 
         /// <summary>
@@ -160,12 +162,10 @@ namespace S3BackupLib.Utils
             // BucketNameを指定する
             loRequest.BucketName = bucket;
 
-            using (ListObjectsResponse loResponse = this._as3.ListObjects(loRequest))
-            {
-                // Only one ListObjects call is made, so only the first page of results returned by
-                // S3 is seen.
-                return loResponse.S3Objects;
-            }
+            ListObjectsResponse loResponse = this._as3.ListObjects(loRequest);
+            // Only one ListObjects call is made, so only the first page of results returned by
+            // S3 is seen.
+            return loResponse.S3Objects;
         }
     }
 }
