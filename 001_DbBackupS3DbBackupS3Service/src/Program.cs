@@ -1,5 +1,8 @@
 using System.ServiceProcess;
 
+// log4net reads its configuration from DbBackupS3Service.exe.config at start.
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace DbBackupS3.DbBackupS3Service
 {
     static class Program
