@@ -1,0 +1,52 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceProcess;
+using System.Threading;
+using S3BackupLib;
+using Xunit;
+
+namespace DbBackupS3.Tests
+{
+    public class ServiceTests
+    {
+        [Fact]
+        public void StartedServiceBacksUpAtTheScheduledMinute()
+        {
+            string eventDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventDir);
+            string bucket = "t" + Guid.NewGuid().ToString("N");
+            S3BkupAuth auth = new S3BkupAuth("S3RVER", "S3RVER");
+            new S3BkupBucket(auth).Create(bucket);
+
+            // The schedule is today at this minute, as the settings app writes it.
+            if (DateTime.Now.Second > 50) Thread.Sleep(10000);
+            DateTime now = DateTime.Now;
+            var xml = BackupJobTests.SampleConfig(bucket, "DbBackupS3Sample", "dbbackup", 0);
+            var row = xml.XmlMain.Rows[0];
+            row["Schedule"] = 1;
+            foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                row[day.ToString()] = day == now.DayOfWeek ? 1 : 0;
+            row["Hour"] = now.Hour;
+            row["Minute"] = now.Minute;
+            // The service reads it from its BaseDirectory + @"\DbBackupS3.xml", found under MONO_IOMAP=all.
+            xml.SetXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DbBackupS3.xml"));
+
+            // Started and stopped as mono-service does.
+            var service = new DbBackupS3.DbBackupS3Service.DbBackupS3Service();
+            MethodInfo onStart = typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo onStop = typeof(ServiceBase).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance);
+            onStart.Invoke(service, new object[] { new string[0] });
+            EventLog log = new EventLog("Application");
+            Func<bool> written = () => log.Entries.Cast<EventLogEntry>().Any(e =>
+                e.Source == "DB Backup S3 Service" && e.Message.Trim() == "バックアップは成功しました");
+            for (int n = 0; n < 60 && !written(); n++) Thread.Sleep(1000);
+            onStop.Invoke(service, null);
+
+            Assert.True(written());
+            Assert.Single(new S3BkupList(auth).Select(bucket, "DbBackupS3Sample").Rows);
+        }
+    }
+}
