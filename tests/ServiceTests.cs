@@ -10,6 +10,7 @@ using Xunit;
 
 namespace DbBackupS3.Tests
 {
+    [Collection("DbBackupS3.xml")]
     public class ServiceTests
     {
         [Fact]
