@@ -10,20 +10,10 @@ using Xunit;
 namespace DbBackupS3.Tests
 {
     /// <summary>
-    /// XmlConfig, and DumpExport against DbBackupS3Sample and the running s3rver, each test in a bucket of its own.
+    /// XmlConfig, and DumpExport against DbBackupS3Sample and the running s3rver.
     /// </summary>
-    public class BackupJobTests
+    public class BackupJobTests : BucketTest
     {
-        private readonly S3BkupAuth _auth = new S3BkupAuth("S3RVER", "S3RVER");
-        private readonly string _bucket = "t" + Guid.NewGuid().ToString("N");
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public BackupJobTests()
-        {
-            new S3BkupBucket(_auth).Create(_bucket);
-            Directory.CreateDirectory(_dir);
-        }
-
         /// <summary>Settings for the sample data source, as MainForm writes them.</summary>
         internal static XmlConfig SampleConfig(string bucket, string dataSource, string password, int generation)
         {

@@ -7,20 +7,10 @@ using Xunit;
 namespace DbBackupS3.Tests
 {
     /// <summary>
-    /// S3BackupLib against the running s3rver (AWS_ENDPOINT_URL_S3), each test in a bucket of its own.
+    /// S3BackupLib against the running s3rver.
     /// </summary>
-    public class S3BackupLibTests
+    public class S3BackupLibTests : BucketTest
     {
-        private readonly S3BkupAuth _auth = new S3BkupAuth("S3RVER", "S3RVER");
-        private readonly string _bucket = "t" + Guid.NewGuid().ToString("N");
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public S3BackupLibTests()
-        {
-            new S3BkupBucket(_auth).Create(_bucket);
-            Directory.CreateDirectory(_dir);
-        }
-
         private string Upload(string name, int size)
         {
             string path = Path.Combine(_dir, name);
