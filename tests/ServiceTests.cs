@@ -11,21 +11,18 @@ using Xunit;
 namespace DbBackupS3.Tests
 {
     [Collection("DbBackupS3.xml")]
-    public class ServiceTests
+    public class ServiceTests : BucketTest
     {
         [Fact]
         public void StartedServiceBacksUpAtTheScheduledMinute()
         {
             string eventDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventDir);
-            string bucket = "t" + Guid.NewGuid().ToString("N");
-            S3BkupAuth auth = new S3BkupAuth("S3RVER", "S3RVER");
-            new S3BkupBucket(auth).Create(bucket);
 
             // The schedule is today at this minute, as the settings app writes it.
             if (DateTime.Now.Second > 50) Thread.Sleep(10000);
             DateTime now = DateTime.Now;
-            var xml = BackupJobTests.SampleConfig(bucket, "DbBackupS3Sample", "dbbackup", 0);
+            var xml = BackupJobTests.SampleConfig(_bucket, "DbBackupS3Sample", "dbbackup", 0);
             var row = xml.XmlMain.Rows[0];
             row["Schedule"] = 1;
             foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
@@ -47,7 +44,7 @@ namespace DbBackupS3.Tests
             onStop.Invoke(service, null);
 
             Assert.True(written());
-            Assert.Single(new S3BkupList(auth).Select(bucket, "DbBackupS3Sample").Rows);
+            Assert.Single(new S3BkupList(_auth).Select(_bucket, "DbBackupS3Sample").Rows);
         }
     }
 }
