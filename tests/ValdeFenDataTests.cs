@@ -40,7 +40,8 @@ namespace DbBackupS3.Tests
         public void SqlStringEscapesQuotesAndLikeCharacters()
         {
             Assert.Equal("O''Brien", SqlString.Convert("O'Brien"));
-            Assert.Equal(@"1\%\_\[\\''", SqlString.ConvertEscape(@"1%_[\'", @"\"));
+            Assert.Equal(@"C:\\", SqlString.Convert(@"C:\"));
+            Assert.Equal(@"1\%\_\[\\\\''", SqlString.ConvertEscape(@"1%_[\'", @"\"));
             Assert.Null(SqlString.ConvertEscape(null, @"\"));
         }
     }

@@ -9,7 +9,7 @@ namespace ValdeFen.Data
                 string sql = str;
                 // Doubling single quotes keeps the text inside a SQL string literal.
                 sql = sql.Replace("'", "''");
-                sql = sql.Replace("\\\\", "\\\\\\\\");
+                sql = sql.Replace("\\", "\\\\");
                 return sql;
             }
             catch { return null; }
