@@ -931,12 +931,12 @@ namespace DbBackupS3.DbBackupS3Setting
 					if(ctrl1.Status == ServiceControllerStatus.Running && ctrl1.CanStop)
 			        {
 						ctrl1.Stop();
-                		// WaitForStatus without a timeout blocks this thread until the status is
-                		// reached.
-                		ctrl1.WaitForStatus(ServiceControllerStatus.Stopped);
+                		// WaitForStatus blocks this thread until the status is reached, or throws
+                		// after 30 seconds, and this method returns false.
+                		ctrl1.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
 					}
 					ctrl1.Start();
-                	ctrl1.WaitForStatus(ServiceControllerStatus.Running);
+                	ctrl1.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
 				}
 				return true;
 			}
