@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Amazon.S3.Model;
 using S3BackupLib;
 using Xunit;
@@ -86,6 +87,11 @@ namespace DbBackupS3.Tests
             Assert.Equal(2, after.Length);
             Assert.Equal(before[0]["Key"], after[0]["Key"]);
             Assert.Equal(before[1]["Key"], after[1]["Key"]);
+
+            // With no name every key counts, and the newest is kept whatever its name.
+            Upload("a.txt", 1);
+            new S3BkupObject(_auth).DeleteOlderGeneration(_bucket, null, 1);
+            Assert.Equal("a", Assert.Single(Select(null).Rows.Cast<System.Data.DataRow>())["Name"]);
         }
 
         [Fact]

@@ -274,9 +274,8 @@ namespace S3BackupLib
                     s3bl.Select(bucket, conditionName);
             if (dts3 == null || dts3.Rows.Count <= 0) return;
 
-            // Key descending puts the newest first only when keys sort by timestamp, as with the
-            // Left position; with Right the order is by name first.
-            System.Data.DataRow[] rs3 = dts3.Select(null, "Key DESC");
+            // The newest first, by the date parsed from each key in either position.
+            System.Data.DataRow[] rs3 = dts3.Select(null, "MakeDate DESC");
             // With fewer rows than the count to keep, nothing is deleted.
             if (rs3 == null || rs3.Length < generationCount) return;
 
