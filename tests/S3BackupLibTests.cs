@@ -51,6 +51,9 @@ namespace DbBackupS3.Tests
             obj.Get(_bucket, key, dest);
             Assert.Equal("山田\t\"太郎\"", File.ReadAllText(Path.Combine(dest, "a.txt")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(dest, "sub", "b.txt")));
+
+            // A download that cannot be written to the end fails.
+            Assert.Throws<IOException>(() => new S3BkupObject(_auth).Get(_bucket, key, "/dev/full"));
         }
 
         [Fact]
@@ -71,6 +74,11 @@ namespace DbBackupS3.Tests
             Assert.Equal("plain.txt", rows.Rows[0]["Key"]);
             Assert.Equal(DBNull.Value, rows.Rows[0]["MakeDate"]);
             Assert.Equal(3, Select(null).Rows.Count);
+
+            // A listing longer than one page of 1000 keys is read to its end.
+            for (int n = 0; n < 1000; n++)
+                _auth.S3Client.PutObject(new PutObjectRequest { BucketName = _bucket, Key = "page" + n, ContentBody = "p", UseChunkEncoding = false });
+            Assert.Equal(1003, Select(null).Rows.Count);
         }
 
         [Fact]

@@ -58,18 +58,17 @@ namespace S3BackupLib.Utils
                 // Download処理
                 using (GetObjectResponse response = _as3.GetObject(goRequest))
                 {
-                    // The whole object is buffered in memory, so its size must fit in a single
-                    // array and below Int32 range for the cast.
+                    // The object is copied through a buffer of at most 64 KB, so its size is not
+                    // limited by an array or the Int32 range.
                     long responseLength = response.ContentLength;
-                    Int32 currLength = 0;
-                    Byte[] buffer = new Byte[responseLength];
+                    Byte[] buffer = new Byte[Math.Min(responseLength, 65536)];
 
                     while (responseLength > 0)
                     {
                         // Reads may return fewer bytes than asked, so the loop continues until the
                         // expected length is consumed or the stream ends.
-                        Int32 readSize = response.ResponseStream.Read(buffer, currLength, (Int32)responseLength);
-                        fs.Write(buffer, currLength, readSize);
+                        Int32 readSize = response.ResponseStream.Read(buffer, 0, (Int32)Math.Min(responseLength, buffer.Length));
+                        fs.Write(buffer, 0, readSize);
                         // A zero-byte read means the stream ended early; the file keeps only what
                         // arrived.
                         if (readSize == 0)
@@ -78,11 +77,12 @@ namespace S3BackupLib.Utils
                         }
                         else
                         {
-                            currLength += readSize;
                             responseLength -= readSize;
                         }
                     }
                 }
+                // A failed write of the last buffered bytes is thrown here, not lost in Close.
+                fs.Flush();
             }
             catch
             {
@@ -163,9 +163,15 @@ namespace S3BackupLib.Utils
             loRequest.BucketName = bucket;
 
             ListObjectsResponse loResponse = this._as3.ListObjects(loRequest);
-            // Only one ListObjects call is made, so only the first page of results returned by
-            // S3 is seen.
-            return loResponse.S3Objects;
+            List<S3Object> ls3o = loResponse.S3Objects;
+            // S3 returns at most 1000 keys a call; a truncated listing goes on after its last key.
+            while (loResponse.IsTruncated)
+            {
+                loRequest.Marker = ls3o[ls3o.Count - 1].Key;
+                loResponse = this._as3.ListObjects(loRequest);
+                ls3o.AddRange(loResponse.S3Objects);
+            }
+            return ls3o;
         }
     }
 }
