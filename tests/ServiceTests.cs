@@ -30,14 +30,21 @@ namespace DbBackupS3.Tests
             row["Hour"] = now.Hour;
             row["Minute"] = now.Minute;
             // The service reads it from its BaseDirectory + @"\DbBackupS3.xml", found under MONO_IOMAP=all.
-            xml.SetXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DbBackupS3.xml"));
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DbBackupS3.xml");
 
             // Started and stopped as mono-service does.
             var service = new DbBackupS3.DbBackupS3Service.DbBackupS3Service();
             MethodInfo onStart = typeof(ServiceBase).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance);
             MethodInfo onStop = typeof(ServiceBase).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance);
-            onStart.Invoke(service, new object[] { new string[0] });
             EventLog log = new EventLog("Application");
+
+            // Without the settings file the start writes why no backup will run.
+            File.Delete(path);
+            onStart.Invoke(service, new object[] { new string[0] });
+            Assert.Contains(log.Entries.Cast<EventLogEntry>(), e => e.Message.StartsWith("設定ファイルの読込は失敗しました"));
+
+            xml.SetXml(path);
+            onStart.Invoke(service, new object[] { new string[0] });
             Func<bool> written = () => log.Entries.Cast<EventLogEntry>().Any(e =>
                 e.Source == "DB Backup S3 Service" && e.Message.Trim() == "バックアップは成功しました");
             for (int n = 0; n < 60 && !written(); n++) Thread.Sleep(1000);

@@ -124,7 +124,8 @@ namespace DbBackupS3.DbBackupS3Service
 
         /// <summary>
         /// Returns true only when the first row was read; on an empty table or any exception
-        /// OnStart starts no thread and the service never backs up.
+        /// OnStart starts no thread and the service never backs up. An exception is written to
+        /// the event log.
         /// </summary>
         private bool GetXmlConfig()
         {
@@ -161,8 +162,9 @@ namespace DbBackupS3.DbBackupS3Service
                     _minute = -1;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                eventLog1.WriteEntry("設定ファイルの読込は失敗しました" + Environment.NewLine + ex.Message, EventLogEntryType.Error);
             }
 
             return false;
