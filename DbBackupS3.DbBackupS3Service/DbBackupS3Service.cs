@@ -17,7 +17,7 @@ namespace DbBackupS3.DbBackupS3Service
 
         private int _hour = -1;
         private int _minute = -1;
-        private DateTime? _lastBackup = null;
+        private DateTime? _lastCheck = null;
 
         public DbBackupS3Service()
         {
@@ -36,7 +36,7 @@ namespace DbBackupS3.DbBackupS3Service
         {
             if (GetXmlConfig())
             {
-                _th = new Thread(MoniterThread);
+                _th = new Thread(MonitorThread);
                 _th.Start();
             }
         }
@@ -56,27 +56,26 @@ namespace DbBackupS3.DbBackupS3Service
         /// Polls every 30 seconds, so each scheduled minute is checked twice; the loop has no exit
         /// and ends only when OnStop aborts the thread.
         /// </summary>
-        private void MoniterThread()
+        private void MonitorThread()
         {
             TimeSpan interval = new TimeSpan(0, 0, 30);
 
             while (true)
             {
-                bool flg = false;
+                bool isBackupTime = false;
                 bool sameMinute = false;
 
                 DateTime now = DateTime.Now;
 
-                // _lastBackup holds the previous check time, not the last backup. Example:
-                // schedule 02:00, checks at 02:00:10 and 02:00:40; the second sees 02:00 again and
-                // is skipped.
-                if (_lastBackup.HasValue)
+                // Example: schedule 02:00, checks at 02:00:10 and 02:00:40; the second sees 02:00
+                // again and is skipped.
+                if (_lastCheck.HasValue)
                 {
-                    if (_lastBackup.Value.Year == now.Year &&
-                        _lastBackup.Value.Month == now.Month &&
-                        _lastBackup.Value.Day == now.Day &&
-                        _lastBackup.Value.Hour == now.Hour &&
-                        _lastBackup.Value.Minute == now.Minute)
+                    if (_lastCheck.Value.Year == now.Year &&
+                        _lastCheck.Value.Month == now.Month &&
+                        _lastCheck.Value.Day == now.Day &&
+                        _lastCheck.Value.Hour == now.Hour &&
+                        _lastCheck.Value.Minute == now.Minute)
                     { sameMinute = true; }
                 }
 
@@ -88,13 +87,13 @@ namespace DbBackupS3.DbBackupS3Service
                         // GetXmlConfig stores.
                         if ((int)now.DayOfWeek == dayofweek && now.Hour == _hour && now.Minute == _minute)
                         {
-                            flg = true;
+                            isBackupTime = true;
                             break;
                         }
                     }
                 }
 
-                if (flg)
+                if (isBackupTime)
                 {
                     try
                     {
@@ -116,7 +115,7 @@ namespace DbBackupS3.DbBackupS3Service
                     }
                 }
 
-                _lastBackup = now;
+                _lastCheck = now;
 
                 Thread.Sleep(interval);
             }
