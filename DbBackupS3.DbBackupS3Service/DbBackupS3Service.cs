@@ -13,7 +13,7 @@ namespace DbBackupS3.DbBackupS3Service
     public partial class DbBackupS3Service : ServiceBase
     {
         private Thread _th;
-        private int[] _dayOfWeekList;
+        private DayOfWeek[] _dayOfWeekList;
 
         private int _hour = -1;
         private int _minute = -1;
@@ -81,11 +81,9 @@ namespace DbBackupS3.DbBackupS3Service
 
                 if (!sameMinute)
                 {
-                    foreach (int dayofweek in _dayOfWeekList)
+                    foreach (DayOfWeek dayOfWeek in _dayOfWeekList)
                     {
-                        // DayOfWeek counts Sunday as 0 through Saturday as 6, matching the numbers
-                        // GetXmlConfig stores.
-                        if ((int)now.DayOfWeek == dayofweek && now.Hour == _hour && now.Minute == _minute)
+                        if (now.DayOfWeek == dayOfWeek && now.Hour == _hour && now.Minute == _minute)
                         {
                             isBackupTime = true;
                             break;
@@ -140,15 +138,15 @@ namespace DbBackupS3.DbBackupS3Service
 
                     // A day is enabled only when its flag parses to exactly 1; with none enabled,
                     // no backup runs.
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Sunday"]) == 1) { al.Add(0); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Monday"]) == 1) { al.Add(1); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Tuesday"]) == 1) { al.Add(2); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Wednesday"]) == 1) { al.Add(3); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Thursday"]) == 1) { al.Add(4); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Friday"]) == 1) { al.Add(5); }
-                    if (NumberUtils.ParseInt(dt.Rows[0]["Saturday"]) == 1) { al.Add(6); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Sunday"]) == 1) { al.Add(DayOfWeek.Sunday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Monday"]) == 1) { al.Add(DayOfWeek.Monday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Tuesday"]) == 1) { al.Add(DayOfWeek.Tuesday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Wednesday"]) == 1) { al.Add(DayOfWeek.Wednesday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Thursday"]) == 1) { al.Add(DayOfWeek.Thursday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Friday"]) == 1) { al.Add(DayOfWeek.Friday); }
+                    if (NumberUtils.ParseInt(dt.Rows[0]["Saturday"]) == 1) { al.Add(DayOfWeek.Saturday); }
 
-                    _dayOfWeekList = (int[])al.ToArray(typeof(int));
+                    _dayOfWeekList = (DayOfWeek[])al.ToArray(typeof(DayOfWeek));
                     _hour = NumberUtils.ParseInt(dt.Rows[0]["Hour"]);
                     _minute = NumberUtils.ParseInt(dt.Rows[0]["Minute"]);
 
