@@ -42,7 +42,7 @@ namespace DbBackupS3.DbBackupS3Setting
 		private System.Windows.Forms.Label lblGeneration;
 		private System.Windows.Forms.TextBox txtBucket;
 		private System.Windows.Forms.Label lblBucket;
-		private System.Windows.Forms.TabPage tbpAboutSche;
+		private System.Windows.Forms.TabPage tpgAboutSchedule;
 		private System.Windows.Forms.CheckBox chkSchedule;
 		private System.Windows.Forms.GroupBox grbSchedule;
 		private System.Windows.Forms.CheckBox chkSaturday;
@@ -104,7 +104,7 @@ namespace DbBackupS3.DbBackupS3Setting
             this.lblSecretAccessKey = new System.Windows.Forms.Label();
             this.txtAccessKey = new System.Windows.Forms.TextBox();
             this.lblAccessKey = new System.Windows.Forms.Label();
-            this.tbpAboutSche = new System.Windows.Forms.TabPage();
+            this.tpgAboutSchedule = new System.Windows.Forms.TabPage();
             this.grbSchedule = new System.Windows.Forms.GroupBox();
             this.lblMinute = new System.Windows.Forms.Label();
             this.lblHour = new System.Windows.Forms.Label();
@@ -128,7 +128,7 @@ namespace DbBackupS3.DbBackupS3Setting
             ((System.ComponentModel.ISupportInitialize)(this.grvTableList)).BeginInit();
             this.tpgAboutAWS.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudGeneration)).BeginInit();
-            this.tbpAboutSche.SuspendLayout();
+            this.tpgAboutSchedule.SuspendLayout();
             this.grbSchedule.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudMinute)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.nudHour)).BeginInit();
@@ -163,7 +163,7 @@ namespace DbBackupS3.DbBackupS3Setting
             | System.Windows.Forms.AnchorStyles.Right)));
             this.tabMain.Controls.Add(this.tpgAboutDB);
             this.tabMain.Controls.Add(this.tpgAboutAWS);
-            this.tabMain.Controls.Add(this.tbpAboutSche);
+            this.tabMain.Controls.Add(this.tpgAboutSchedule);
             this.tabMain.Location = new System.Drawing.Point(12, 61);
             this.tabMain.Name = "tabMain";
             this.tabMain.SelectedIndex = 0;
@@ -385,16 +385,16 @@ namespace DbBackupS3.DbBackupS3Setting
             this.lblAccessKey.Text = "Access Key";
             this.lblAccessKey.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // tbpAboutSche
+            // tpgAboutSchedule
             // 
-            this.tbpAboutSche.Controls.Add(this.grbSchedule);
-            this.tbpAboutSche.Controls.Add(this.chkSchedule);
-            this.tbpAboutSche.Location = new System.Drawing.Point(4, 21);
-            this.tbpAboutSche.Name = "tbpAboutSche";
-            this.tbpAboutSche.Size = new System.Drawing.Size(450, 249);
-            this.tbpAboutSche.TabIndex = 2;
-            this.tbpAboutSche.Text = "スケジュール 設定";
-            this.tbpAboutSche.UseVisualStyleBackColor = true;
+            this.tpgAboutSchedule.Controls.Add(this.grbSchedule);
+            this.tpgAboutSchedule.Controls.Add(this.chkSchedule);
+            this.tpgAboutSchedule.Location = new System.Drawing.Point(4, 21);
+            this.tpgAboutSchedule.Name = "tpgAboutSchedule";
+            this.tpgAboutSchedule.Size = new System.Drawing.Size(450, 249);
+            this.tpgAboutSchedule.TabIndex = 2;
+            this.tpgAboutSchedule.Text = "スケジュール 設定";
+            this.tpgAboutSchedule.UseVisualStyleBackColor = true;
             // 
             // grbSchedule
             // 
@@ -604,8 +604,8 @@ namespace DbBackupS3.DbBackupS3Setting
             this.tpgAboutAWS.ResumeLayout(false);
             this.tpgAboutAWS.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudGeneration)).EndInit();
-            this.tbpAboutSche.ResumeLayout(false);
-            this.tbpAboutSche.PerformLayout();
+            this.tpgAboutSchedule.ResumeLayout(false);
+            this.tpgAboutSchedule.PerformLayout();
             this.grbSchedule.ResumeLayout(false);
             this.grbSchedule.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudMinute)).EndInit();
