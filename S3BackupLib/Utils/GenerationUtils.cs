@@ -63,23 +63,23 @@ namespace S3BackupLib.Utils
         internal static bool FromKey(S3BkupEnum.GenerationPosition generationPosition, string key, ref string name, ref Object makeDate)
         {
             string sDate = null;
-            string name2 = null;
+            string baseName = null;
             try
             {
-                name2 = System.IO.Path.GetFileNameWithoutExtension(key);
+                baseName = System.IO.Path.GetFileNameWithoutExtension(key);
                 switch (generationPosition)
                 {
                     case S3BkupEnum.GenerationPosition.Left:
                         // Left keys split on the first underscore, so the timestamp must not
                         // contain one; the name may.
-                        sDate = name2.Substring(0, name2.IndexOf("_"));
-                        name = name2.Substring(name2.IndexOf("_") + 1);
+                        sDate = baseName.Substring(0, baseName.IndexOf("_"));
+                        name = baseName.Substring(baseName.IndexOf("_") + 1);
                         break;
                     case S3BkupEnum.GenerationPosition.Right:
                         // Right keys split on the last underscore, so the name may contain
                         // underscores.
-                        sDate = name2.Substring(name2.LastIndexOf("_") + 1);
-                        name = name2.Substring(0, name2.LastIndexOf("_"));
+                        sDate = baseName.Substring(baseName.LastIndexOf("_") + 1);
+                        name = baseName.Substring(0, baseName.LastIndexOf("_"));
                         break;
                     default: throw new Exception();
                 }
@@ -99,7 +99,7 @@ namespace S3BackupLib.Utils
             {
                 // Keys not in generation format are still listed, with the name unchanged and the
                 // date set to DBNull.
-                name = name2;
+                name = baseName;
                 makeDate = DBNull.Value;
                 return false;
             }
