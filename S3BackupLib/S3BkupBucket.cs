@@ -62,14 +62,13 @@ namespace S3BackupLib
         /// <summary>
         /// オブジェクト削除処理
         /// </summary>
-        /// <param name="bucket">バケット名</param>
-        public void Delete(string bucket)
+        /// <param name="path">S3 Path(バケット名/キー)</param>
+        public void Delete(string path)
         {
             try
             {
-                // The argument is a full "bucket/key" path; the part after the last slash is
-                // deleted as the key.
-                S3PathUtils spu = new S3PathUtils(bucket);
+                // The part after the last slash is deleted as the key.
+                S3PathUtils spu = new S3PathUtils(path);
                 this._as3u.DeleteObject(spu.GetBucket(), spu.GetKey());
            }
             catch (Amazon.S3.AmazonS3Exception amex)
